@@ -11,5 +11,9 @@ namespace Oblalix.Web.Common
         /// </summary>
         public static Func<string, string> EncryptFunc { get; set; }
         public static Func<string, string> DecryptFunc { get; set; }
+
+        public EncryptionConverter() : base(v => EncryptFunc(v), v => DecryptFunc(v))
+        {
+        }
     }
 }
