@@ -5,10 +5,10 @@ public static class EfCoreUpdateSetExtensions
     public static dynamic SetConcurrencyStamp<TEntity>(dynamic setters)
         where TEntity : class
     {
-        // Casts are required because lambdas cannot bind to a dynamic call without a delegate
-        // type; "N" gives 32 hex digits, no hyphens.
+        // The property is cast to an expression because a lambda cannot bind to a dynamic call
+        // without one; the new stamp goes as a value. "N" gives 32 hex digits, no hyphens.
         return setters.SetProperty(
-            (Func<TEntity, string>)(x => EF.Property<string>(x, "ConcurrencyStamp")),
-            (Func<TEntity, string>)(_ => Guid.NewGuid().ToString("N")));
+            (System.Linq.Expressions.Expression<Func<TEntity, string>>)(x => EF.Property<string>(x, "ConcurrencyStamp")),
+            Guid.NewGuid().ToString("N"));
     }
 }
