@@ -1,5 +1,3 @@
-using AutoMapper;
-using Microsoft.Extensions.DependencyInjection;
 using Oblalix.Web.Common;
 using Volo.Abp;
 using Volo.Abp.Application;
@@ -19,6 +17,7 @@ public class TestModule : AbpModule
     {
         Configure<AbpAutoMapperOptions>(options => options.AddMaps<TestModule>());
         Configure<AbpStringEncryptionOptions>(options => options.DefaultPassPhrase = "test pass phrase");
+        Configure<UniqueIdOptions>(options => options.WorkerId = 37);
     }
 }
 
