@@ -19,8 +19,6 @@ public interface IStringEncryptionService
 public class AbpStringEncryptionOptions
 {
     public string DefaultPassPhrase { get; set; }
-
-    public byte[] DefaultSalt { get; set; } = Encoding.UTF8.GetBytes("Volo.Abp.Stubs");
 }
 
 /// <summary>
@@ -28,6 +26,8 @@ public class AbpStringEncryptionOptions
 /// </summary>
 public class StringEncryptionService(IOptions<AbpStringEncryptionOptions> options) : IStringEncryptionService, ISingletonDependency
 {
+    private static readonly byte[] Salt = Encoding.UTF8.GetBytes("Volo.Abp.Stubs");
+
     public string Encrypt(string plainText)
     {
         using var aes = CreateAes();
@@ -47,7 +47,7 @@ public class StringEncryptionService(IOptions<AbpStringEncryptionOptions> option
     {
         var passPhrase = Check.NotNullOrEmpty(options.Value.DefaultPassPhrase, nameof(AbpStringEncryptionOptions.DefaultPassPhrase));
         var aes = Aes.Create();
-        aes.Key = Rfc2898DeriveBytes.Pbkdf2(passPhrase, options.Value.DefaultSalt, 10000, HashAlgorithmName.SHA256, 32);
+        aes.Key = Rfc2898DeriveBytes.Pbkdf2(passPhrase, Salt, 10000, HashAlgorithmName.SHA256, 32);
         return aes;
     }
 }

@@ -57,7 +57,7 @@ public class WebTests
     }
 
     [Fact]
-    public async Task Async_result_filter_cancels_an_empty_result_and_runs_others()
+    public async Task Result_filters_cancel_an_empty_result_and_let_others_go_on()
     {
         var filter = new SampleAsyncResultFilter();
         var actionContext = new ActionContext(new DefaultHttpContext(), new RouteData(), new ActionDescriptor());
@@ -72,6 +72,13 @@ public class WebTests
         Assert.True(empty.Cancel);
         Assert.False(ok.Cancel);
         Assert.Equal(1, calls);
+
+        var syncEmpty = new ResultExecutingContext(actionContext, new List<IFilterMetadata>(), new EmptyResult(), null);
+        var syncOk = new ResultExecutingContext(actionContext, new List<IFilterMetadata>(), new OkResult(), null);
+        new SampleResultFilter().OnResultExecuting(syncEmpty);
+        new SampleResultFilter().OnResultExecuting(syncOk);
+        Assert.True(syncEmpty.Cancel);
+        Assert.False(syncOk.Cancel);
     }
 
     [Fact]

@@ -4,12 +4,13 @@ using Microsoft.AspNetCore.Mvc.Filters;
 namespace Oblalix.Web.Common.Filters
 {
     /// <summary>
-    /// Both hooks do nothing; the filter has no effect on results.
+    /// An empty result is cancelled, so nothing is written to the response; other results go on.
     /// </summary>
     public class SampleResultFilter : IResultFilter
     {
         public void OnResultExecuting(ResultExecutingContext context)
         {
+            context.Cancel = context.Result is EmptyResult;
         }
 
         public void OnResultExecuted(ResultExecutedContext context)
