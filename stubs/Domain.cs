@@ -1,7 +1,5 @@
 // Stand-in for ABP's Volo.Abp.Ddd.Domain: entity bases, the repository contract and an in-memory repository.
-using System.Linq.Expressions;
 using Volo.Abp.Data;
-using Volo.Abp.DependencyInjection;
 using Volo.Abp.MultiTenancy;
 
 namespace Volo.Abp.Domain.Entities
