@@ -52,7 +52,7 @@ namespace Volo.Abp.Domain.Repositories
     public interface IRepository<TEntity, TKey> where TEntity : class, IEntity<TKey>
     {
         Task<IQueryable<TEntity>> GetQueryableAsync();
-        Task<TEntity> GetAsync(TKey id, bool includeDetails = true, CancellationToken cancellationToken = default);
+        Task<TEntity> GetAsync(TKey id, CancellationToken cancellationToken = default);
         Task<TEntity> InsertAsync(TEntity entity, bool autoSave = false, CancellationToken cancellationToken = default);
         Task InsertManyAsync(IEnumerable<TEntity> entities, bool autoSave = false, CancellationToken cancellationToken = default);
         Task<TEntity> UpdateAsync(TEntity entity, bool autoSave = false, CancellationToken cancellationToken = default);
@@ -85,7 +85,7 @@ namespace Volo.Abp.Domain.Repositories
             }
         }
 
-        public async Task<TEntity> GetAsync(TKey id, bool includeDetails = true, CancellationToken cancellationToken = default)
+        public async Task<TEntity> GetAsync(TKey id, CancellationToken cancellationToken = default)
         {
             return (await GetQueryableAsync()).FirstOrDefault(x => x.Id.Equals(id))
                 ?? throw new AbpException($"There is no {typeof(TEntity).Name} with id {id}");

@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp;
-using Volo.Abp.Data;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.MultiTenancy;
 using Volo.Abp.Uow;
@@ -31,14 +30,6 @@ public class OneAppServiceTests : IDisposable
         }).ToList();
         await Repository.InsertManyAsync(books);
         return books;
-    }
-
-    private async Task<List<Book>> AllRowsAsync()
-    {
-        using (_app.ServiceProvider.GetRequiredService<IDataFilter>().Disable<ISoftDelete>())
-        {
-            return (await Repository.GetQueryableAsync()).ToList();
-        }
     }
 
     [Fact]
@@ -98,7 +89,7 @@ public class OneAppServiceTests : IDisposable
         Assert.False(string.IsNullOrEmpty(clone.UniqueId));
         Assert.NotEqual("original", clone.UniqueId);
         Assert.Equal(book.Name, clone.Name);
-        Assert.Equal(2, (await AllRowsAsync()).Count);
+        Assert.Equal(2, (await _app.AllBooksAsync()).Count);
     }
 
     [Fact]
@@ -109,7 +100,7 @@ public class OneAppServiceTests : IDisposable
         Assert.True(await Service.HardDeleteAsync(books[0].Id));
         Assert.True(await Service.HardDeleteAsync(await Service.GetAsync(books[1].Id)));
 
-        Assert.Equal(new[] { books[2].Id }, (await AllRowsAsync()).Select(x => x.Id));
+        Assert.Equal(new[] { books[2].Id }, (await _app.AllBooksAsync()).Select(x => x.Id));
     }
 
     [Fact]
@@ -124,7 +115,7 @@ public class OneAppServiceTests : IDisposable
             Assert.Equal(2, await Service.HardDeleteManyAsync(new[] { mine[0].Id, theirs[0].Id, theirs[0].Id, Guid.NewGuid() }));
         }
 
-        Assert.Equal(new[] { mine[1].Id }, (await AllRowsAsync()).Select(x => x.Id));
+        Assert.Equal(new[] { mine[1].Id }, (await _app.AllBooksAsync()).Select(x => x.Id));
     }
 
     [Fact]
@@ -141,7 +132,7 @@ public class OneAppServiceTests : IDisposable
             Assert.Equal(1, await Service.UpdateManyOutputAsync(new[] { rows[0] }));
         }
 
-        var stored = await AllRowsAsync();
+        var stored = await _app.AllBooksAsync();
         Assert.Equal(3, stored.Count);
         Assert.All(stored, x => Assert.Equal(TenantA, x.TenantId));
         Assert.All(stored, x => Assert.Equal(5, x.Price));
@@ -152,7 +143,7 @@ public class OneAppServiceTests : IDisposable
     {
         Assert.Equal(1, await Service.CreateManyDataAsync(new[] { new BookDto { Id = Guid.NewGuid(), Name = "c", TenantId = TenantB } }));
 
-        Assert.Equal(TenantB, (await AllRowsAsync()).Single().TenantId);
+        Assert.Equal(TenantB, (await _app.AllBooksAsync()).Single().TenantId);
     }
 
     [Fact]

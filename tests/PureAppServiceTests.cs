@@ -1,7 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp;
 using Volo.Abp.Application.Dtos;
-using Volo.Abp.Data;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Linq;
 using Volo.Abp.MultiTenancy;
@@ -18,14 +17,6 @@ public class PureAppServiceTests : IDisposable
 
     public void Dispose() => _app.Dispose();
 
-    private async Task<List<Book>> AllRowsAsync()
-    {
-        using (_app.ServiceProvider.GetRequiredService<IDataFilter>().Disable<ISoftDelete>())
-        {
-            return (await Repository.GetQueryableAsync()).ToList();
-        }
-    }
-
     [Fact]
     public async Task CreateManyItem_inserts_every_input_in_chunks_with_the_tenant()
     {
@@ -38,7 +29,7 @@ public class PureAppServiceTests : IDisposable
             Assert.Equal(0, await Service.CreateManyItemAsync(new List<BookDto>()));
         }
 
-        var rows = await AllRowsAsync();
+        var rows = await _app.AllBooksAsync();
         Assert.Equal(250, rows.Count);
         Assert.All(rows, x => Assert.Equal(tenant, x.TenantId));
     }
@@ -53,7 +44,7 @@ public class PureAppServiceTests : IDisposable
         Assert.True(await Service.HardDeleteAsync(books[0].Id));
         Assert.Equal(2, await Service.HardDeleteManyAsync(new[] { books[1].Id, books[2].Id, Guid.NewGuid() }));
 
-        Assert.Empty(await AllRowsAsync());
+        Assert.Empty(await _app.AllBooksAsync());
     }
 
     [Fact]

@@ -1,7 +1,10 @@
+using Microsoft.Extensions.DependencyInjection;
 using Oblalix.Web.Common;
 using Volo.Abp;
 using Volo.Abp.Application;
 using Volo.Abp.AutoMapper;
+using Volo.Abp.Data;
+using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Modularity;
 using Volo.Abp.Security.Encryption;
 
@@ -28,5 +31,16 @@ public static class TestApp
         var app = AbpApplicationFactory.Create<TestModule>();
         app.Initialize();
         return app;
+    }
+
+    /// <summary>
+    /// Every stored book, soft-deleted ones included.
+    /// </summary>
+    public static async Task<List<Book>> AllBooksAsync(this IAbpApplicationWithInternalServiceProvider app)
+    {
+        using (app.ServiceProvider.GetRequiredService<IDataFilter>().Disable<ISoftDelete>())
+        {
+            return (await app.ServiceProvider.GetRequiredService<IRepository<Book, Guid>>().GetQueryableAsync()).ToList();
+        }
     }
 }
