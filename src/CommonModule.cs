@@ -48,7 +48,7 @@ public class CommonModule : AbpModule
             options.MapCodeNamespace("Base", typeof(BaseLocalizationResource));
         });
 
-        // A 60-second timeout applied to each attempt, because it is added before the retry
+        // A 60-second timeout applied to each attempt, because it is added after the retry
         // handler.
         AsyncTimeoutPolicy<HttpResponseMessage> timeout = Policy.TimeoutAsync<HttpResponseMessage>(60);
         // Transient errors (5xx, 408, network failures) are retried up to 12 times, waiting 1s,
@@ -62,8 +62,8 @@ public class CommonModule : AbpModule
         {
             c.DefaultRequestHeaders.Add("Accept", "application/json");
         })
-            .AddPolicyHandler(request => timeout)
-            .AddPolicyHandler(retry);
+            .AddPolicyHandler(retry)
+            .AddPolicyHandler(request => timeout);
         
     }
 

@@ -88,7 +88,7 @@ public class WebTests
         var builder = WebApplication.CreateBuilder();
         builder.WebHost.UseUrls("http://127.0.0.1:0");
         await using var server = builder.Build();
-        server.MapGet("/flaky", (HttpContext context) => ++attempts == 1 ? Results.StatusCode(503) : Results.Text(context.Request.Headers.Accept.ToString()));
+        server.MapGet("/flaky", (HttpContext context) => ++attempts <= 2 ? Results.StatusCode(503) : Results.Text(context.Request.Headers.Accept.ToString()));
         await server.StartAsync();
 
         using var app = TestApp.Start();
@@ -97,7 +97,7 @@ public class WebTests
 
         Assert.Equal(new Uri(server.Urls.First() + "/"), client.BaseAddress);
         Assert.Equal("application/json", await client.GetStringAsync("flaky"));
-        Assert.Equal(2, attempts);
+        Assert.Equal(3, attempts);
         Assert.Throws<ArgumentException>(() => service.GetHttpClient("api/relative"));
         Assert.Throws<ArgumentException>(() => service.GetHttpClient("not a uri"));
         await server.StopAsync();

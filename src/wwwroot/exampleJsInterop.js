@@ -1,4 +1,4 @@
 // Loaded by ExampleJsInterop as ./_content/Oblalix.Web.Common/exampleJsInterop.js.
 export function showPrompt(message) {
-    return prompt(message, 'Type anything here');
+    return window.prompt(message);
 }
