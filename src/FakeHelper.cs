@@ -95,7 +95,7 @@ public class FakeHelper : IFakeHelper, ISingletonDependency
             return string.Empty;
         }
 
-        return _cnFaker.Lorem.Word();
+        return _enFaker.Lorem.Word();
     }
     
     public string WordCN()

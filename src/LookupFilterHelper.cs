@@ -44,7 +44,7 @@ public class LookupFilterHelper : ILookupFilterHelper, ISingletonDependency
                     // Backslashes are escaped before quotes so the added escapes aren't doubled.
                     // For example, a"b becomes a\"b.
                     var escaped = value.Replace("\\", "\\\\").Replace("\"", "\\\"");
-                    condition = $"{field}.Contains(\"{escaped}\")";
+                    condition = rawValue is string ? $"{field}.Contains(\"{escaped}\")" : $"Convert.ToString({field}).Contains(\"{escaped}\")";
                     break;
             }
 

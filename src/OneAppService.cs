@@ -229,7 +229,7 @@ public abstract class OneAppService<TEntity, TGetOutputDto, TGetListOutputDto,
         }
 
         var count = 0;
-        using (DataFilter.Disable<IMultiTenant>())
+        using (CurrentTenant.Id == null ? DataFilter.Disable<IMultiTenant>() : null)
         {
             var query = await Repository.GetQueryableAsync();
             foreach (var id in dataList)
@@ -432,6 +432,11 @@ public abstract class OneAppService<TEntity, TGetOutputDto, TGetListOutputDto,
     public virtual async Task<IActionResult> DownloadExcel2022Async(TGetListInput input, string fileName,
         bool isColumnWritten = true)
     {
+        if (string.IsNullOrWhiteSpace(fileName))
+        {
+            fileName = $"{typeof(TGetOutputDto).Name}导出_{await AppHelper.CreateUniqueIdAsync()}.xlsx";
+        }
+
         return new FileContentResult(
             await DownloadExcelAsync(input, fileName, isColumnWritten), "application/ms-excel")
         {

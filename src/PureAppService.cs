@@ -119,7 +119,7 @@ namespace Oblalix.Web.Common
                 {
                     using (DataFilter.Disable<ISoftDelete>())
                     {
-                        await Repository.DeleteAsync(entity, autoSave: false);
+                        await Repository.DeleteAsync(entity, autoSave: true);
                     }
                     return true;
                 }
@@ -146,9 +146,9 @@ namespace Oblalix.Web.Common
         public virtual async Task<int> HardDeleteManyAsync(IEnumerable<TKey> ids)
         {
             var count = 0;
-            // Tenant filtering is off for the lookup, so ids from any tenant are matched and
-            // deleted.
-            using (DataFilter.Disable<IMultiTenant>())
+            // Tenant filtering is off for the lookup only for the host, so a tenant caller
+            // matches and deletes only its own rows.
+            using (CurrentTenant.Id == null ? DataFilter.Disable<IMultiTenant>() : null)
             {
                 var queryable = await Repository.GetQueryableAsync();
                 // Ids not found are skipped; the count is the number of rows matched, not the
@@ -163,10 +163,10 @@ namespace Oblalix.Web.Common
                     {
                         using (DataFilter.Disable<ISoftDelete>())
                         {
-                            await Repository.DeleteManyAsync(allEntities, autoSave: false);
+                            await Repository.DeleteManyAsync(allEntities, autoSave: true);
                         }
-                        // The returned count is taken before deleting; with autoSave false, rows
-                        // go only when the unit of work commits.
+                        // The returned count is taken before deleting; the rows are saved while
+                        // the soft-delete filter is still off, so they go for good.
                         return count;
                     }
 

@@ -101,10 +101,10 @@ public class TelvarelExcelHelper<TItem> where TItem:class,new()
         for (var i = 0; i < headRow.LastCellNum; i++)
         {
             var cell = headRow.GetCell(i);
-            // StringCellValue throws for a numeric header cell.
-            if (cell == null || string.IsNullOrWhiteSpace(cell.StringCellValue)) continue;
+            // A numeric header cell is matched by its displayed value.
+            if (cell == null || string.IsNullOrWhiteSpace(cell.ToString())) continue;
 
-            var cellStr = cell.StringCellValue.Trim();
+            var cellStr = cell.ToString().Trim();
             if (propertySetterDict.TryGetValue(cellStr, out var setFunc))
             {
                 dictColIndexPropertySetter[i] = setFunc;
@@ -170,8 +170,8 @@ public class TelvarelExcelHelper<TItem> where TItem:class,new()
                 }
 
                 // Numeric cells arrive as double. 3.0 to int gives 3, and 2.5 gives 2 by
-                // round-to-even. A double to DateTime throws.
-                var convertedValue = Convert.ChangeType(cellValue, targetType);
+                // round-to-even. A double to DateTime is read as an Excel date serial.
+                var convertedValue = targetType == typeof(DateTime) && cellValue is double serial ? DateTime.FromOADate(serial) : Convert.ChangeType(cellValue, targetType);
                 propertyInfo.SetValue(item, convertedValue);
             }
             catch (Exception ex)

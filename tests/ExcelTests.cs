@@ -18,6 +18,7 @@ public class ExcelTests
         [Display(Name = "名称")] public string Name { get; set; }
         [Display(Name = "数量")] public int Count { get; set; }
         [Display(Name = "价格")] public decimal? Price { get; set; }
+        [Display(Name = "日期")] public DateTime? Date { get; set; }
         public string Note { get; set; }
     }
 
@@ -95,11 +96,11 @@ public class ExcelTests
     [Fact]
     public void GetItems_maps_rows_by_display_names_with_conversions()
     {
-        var bytes = Bytes(Workbook(new object[] { "名称", "数量", "价格", "Note" }, new object[] { "Pen", 3.0, 1.5 }, new object[] { " Ink ", 2.0, "" }));
+        var bytes = Bytes(Workbook(new object[] { "名称", "数量", "价格", "Note", 2024.0, "日期" }, new object[] { "Pen", 3.0, 1.5, null, 1.0, 45000.0 }, new object[] { " Ink ", 2.0, "" }));
 
         var items = TelvarelExcelHelper<Goods>.Instance.GetItems(bytes);
 
-        Assert.Equal(new[] { ("Pen", 3, (decimal?)1.5m), ("Ink", 2, null) }, items.Select(x => (x.Name, x.Count, x.Price)));
+        Assert.Equal(new[] { ("Pen", 3, (decimal?)1.5m, (DateTime?)new DateTime(2023, 3, 15)), ("Ink", 2, null, null) }, items.Select(x => (x.Name, x.Count, x.Price, x.Date)));
         Assert.All(items, x => Assert.Null(x.Note));
         Assert.Throws<ArgumentException>(() => TelvarelExcelHelper<Goods>.Instance.GetItems(Array.Empty<byte>()));
     }
@@ -122,11 +123,15 @@ public class ExcelTests
         var template = new MemoryStream(Bytes(Workbook(new object[] { "名 称", "价格", "其他" }, new object[] { "合计" })));
 
         var result = await FillDataToExcelHelper.FillAsync(template, new object[] { new Goods { Name = "Pen", Price = 1.5m }, new Goods { Name = "Ink" } });
-        result.Position = 0;
-        var sheet = WorkbookFactory.Create(result).GetSheetAt(0);
+        var copy = new MemoryStream();
+        await result.CopyToAsync(copy);
+        var sheet = Read(copy.ToArray());
+        var headerOnly = new MemoryStream(Bytes(Workbook(new object[] { "名称" })));
+        var appended = WorkbookFactory.Create(await FillDataToExcelHelper.FillAsync(headerOnly, new object[] { new Goods { Name = "Pen" } })).GetSheetAt(0);
 
         Assert.Equal(new[] { "Pen", "1.5", "" }, sheet.GetRow(1).Cells.Select(c => c.StringCellValue));
         Assert.Equal(new[] { "Ink", "", "" }, sheet.GetRow(2).Cells.Select(c => c.StringCellValue));
         Assert.Equal("合计", sheet.GetRow(3).GetCell(0).StringCellValue);
+        Assert.Equal("Pen", appended.GetRow(1).GetCell(0).StringCellValue);
     }
 }

@@ -23,7 +23,7 @@ public class HelperTests : IDisposable
             ["Age"] = 3, ["Enabled"] = true, ["Name"] = "a\"b\\c", [" "] = "x", ["Blank"] = " ", ["Null"] = null, ["Id"] = 5L
         };
 
-        Assert.Equal("Age.Equals(3) and Enabled.Equals(true) and Name.Contains(\"a\\\"b\\\\c\") and Id.Contains(\"5\")",
+        Assert.Equal("Age.Equals(3) and Enabled.Equals(true) and Name.Contains(\"a\\\"b\\\\c\") and Convert.ToString(Id).Contains(\"5\")",
             await Get<ILookupFilterHelper>().AndFilterToPredicate(filter));
         Assert.Equal("", await Get<ILookupFilterHelper>().AndFilterToPredicate(new Dictionary<string, object>()));
         Assert.Equal("", await Get<ILookupFilterHelper>().AndFilterToPredicate(null));

@@ -43,6 +43,7 @@ public class ModelTests
         Assert.Equal("红色", TelvarelEnum.GetDescription(Color.Red));
         Assert.Null(TelvarelEnum.GetDescription<Color>((int?)null));
         Assert.Null(TelvarelEnum.GetDescription<Color>(3));
+        Assert.Equal("Square", TelvarelEnum.GetDescription(Shape.Square));
         Assert.Null(TelvarelEnum.GetDescription<Shape>(2, fallbackToName: false));
         Assert.Equal("圆", TelvarelEnum.GetDescription<Shape>(1));
     }

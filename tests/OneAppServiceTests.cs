@@ -43,9 +43,11 @@ public class OneAppServiceTests : IDisposable
             AndFilter = new Dictionary<string, object> { ["Name"] = "Dune" },
             Sorting = "Price desc"
         });
+        var byPrice = await Service.GetListAsync(new KeywordLookupInput { AndFilter = new Dictionary<string, object> { ["Price"] = 30m } });
 
         Assert.Equal(3, result.TotalCount);
         Assert.Equal(new[] { "Dune 5", "Dune 3" }, result.Items.Select(x => x.Name));
+        Assert.Equal(new[] { "Dune 3" }, byPrice.Items.Select(x => x.Name));
     }
 
     [Fact]
@@ -104,7 +106,7 @@ public class OneAppServiceTests : IDisposable
     }
 
     [Fact]
-    public async Task HardDeleteMany_counts_the_rows_it_removed_across_tenants()
+    public async Task HardDeleteMany_counts_the_rows_it_removed_within_the_callers_tenant()
     {
         var mine = await SeedAsync(2, TenantA);
         var theirs = await SeedAsync(1, TenantB);
@@ -112,10 +114,10 @@ public class OneAppServiceTests : IDisposable
         using (CurrentTenant.Change(TenantA))
         {
             Assert.Equal(0, await Service.HardDeleteManyAsync(Array.Empty<Guid>()));
-            Assert.Equal(2, await Service.HardDeleteManyAsync(new[] { mine[0].Id, theirs[0].Id, theirs[0].Id, Guid.NewGuid() }));
+            Assert.Equal(1, await Service.HardDeleteManyAsync(new[] { mine[0].Id, theirs[0].Id, theirs[0].Id, Guid.NewGuid() }));
         }
 
-        Assert.Equal(new[] { mine[1].Id }, (await _app.AllBooksAsync()).Select(x => x.Id));
+        Assert.Equal(new[] { mine[1].Id, theirs[0].Id }, (await _app.AllBooksAsync()).Select(x => x.Id));
     }
 
     [Fact]

@@ -42,6 +42,10 @@ public class PureAppServiceTests : IDisposable
 
         Assert.False(await Service.HardDeleteAsync(Guid.NewGuid()));
         Assert.True(await Service.HardDeleteAsync(books[0].Id));
+        using (_app.ServiceProvider.GetRequiredService<ICurrentTenant>().Change(Guid.NewGuid()))
+        {
+            Assert.Equal(0, await Service.HardDeleteManyAsync(new[] { books[2].Id }));
+        }
         Assert.Equal(2, await Service.HardDeleteManyAsync(new[] { books[1].Id, books[2].Id, Guid.NewGuid() }));
 
         Assert.Empty(await _app.AllBooksAsync());

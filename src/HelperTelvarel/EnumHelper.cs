@@ -9,10 +9,9 @@ namespace Oblalix.Web.Common.HelperTelvarel
     public static class EnumHelper
     {
         /// <summary>
-        /// One cache entry per enum type; the first call's fallbackToName decides the cached
-        /// values, and later calls with the other setting get the same cached dictionary.
+        /// One cache entry per enum type and fallbackToName setting.
         /// </summary>
-        public static readonly ConcurrentDictionary<Type, Dictionary<int, string>> DescriptionKVDict = new ConcurrentDictionary<Type, Dictionary<int, string>>();
+        public static readonly ConcurrentDictionary<(Type, bool), Dictionary<int, string>> DescriptionKVDict = new ConcurrentDictionary<(Type, bool), Dictionary<int, string>>();
 
         /// <summary>
         /// 枚举值和描述组成的键值对集合
@@ -71,8 +70,9 @@ namespace Oblalix.Web.Common.HelperTelvarel
 
         private static Dictionary<int, string> GetOrInitDescriptionKV<TValue>(bool fallbackToName) where TValue : Enum
         {
-            return DescriptionKVDict.GetOrAdd(typeof(TValue), (type) =>
+            return DescriptionKVDict.GetOrAdd((typeof(TValue), fallbackToName), (key) =>
               {
+                  var type = key.Item1;
                   var dict = new Dictionary<int, string>();
                   var fieldInfos = type.GetFields().Where(x => x.FieldType.IsEnum).ToArray();
                   foreach (var field in fieldInfos)

@@ -80,9 +80,10 @@ namespace Oblalix.Web.Common.HelperTelvarel
             FillDataToWorkbook(workbook, sheetFillDataInfos);
 
             var targetStream = new MemoryStream();
-            // The stream is left open, so the caller can read targetStream; it is not rewound
-            // here.
+            // The stream is left open and rewound, so the caller can read targetStream from the
+            // start.
             workbook.Write(targetStream, true);
+            targetStream.Seek(0, SeekOrigin.Begin);
             return targetStream;
         }
         protected virtual void FillDataToWorkbook(IWorkbook workbook, SheetFillDataInfo[] sheetFillDataInfos)
@@ -129,9 +130,9 @@ namespace Oblalix.Web.Common.HelperTelvarel
             {
                 throw new ArgumentOutOfRangeException(nameof(SheetFillDataInfo.SrcRowIndex));
             }
-            // The start row must be below the header and inside the existing rows, so a template
-            // with only a header row is rejected.
-            if (sheetFillDataInfo.StartRowIndex <= 0 || sheetFillDataInfo.StartRowIndex <= sheetFillDataInfo.HeadRowIndex || sheetFillDataInfo.StartRowIndex > targetSheet.LastRowNum)
+            // The start row must be below the header and at most one past the existing rows, so a
+            // template with only a header row gets its rows appended.
+            if (sheetFillDataInfo.StartRowIndex <= 0 || sheetFillDataInfo.StartRowIndex <= sheetFillDataInfo.HeadRowIndex || sheetFillDataInfo.StartRowIndex > targetSheet.LastRowNum + 1)
             {
                 throw new ArgumentOutOfRangeException(nameof(SheetFillDataInfo.StartRowIndex));
             }
@@ -178,8 +179,8 @@ namespace Oblalix.Web.Common.HelperTelvarel
                 {
                     info.Src = srcRow.GetCell(i);
                 }
-                // A header cell that does not hold text makes this read fail.
-                var headName = GetStandardHeadName(headCell.StringCellValue);
+                // A header cell that does not hold text is matched by its displayed value.
+                var headName = GetStandardHeadName(headCell.ToString());
                 if (headName2Pro.TryGetValue(headName, out var pro))
                 {
                     // The filter excludes properties: a true result leaves the column empty.
@@ -191,7 +192,7 @@ namespace Oblalix.Web.Common.HelperTelvarel
 
                 colFillInfos.Add(info);
             }
-            if (sheetFillDataInfo.FillDatas.Length > 0)
+            if (sheetFillDataInfo.FillDatas.Length > 0 && sheetFillDataInfo.StartRowIndex <= targetSheet.LastRowNum)
             {
                 // Existing rows from the start row down move down by the item count, making room
                 // for the new rows.
