@@ -33,9 +33,7 @@ public class AppHelper : IAppHelper, ISingletonDependency
             if (handle != null)
             {
                 // 获取唯一编号
-                var time = DateTime.UtcNow;
-                time = time.AddYears(-20);
-                return time.Ticks.ToString();
+                return DateTime.UtcNow.AddYears(-20).Ticks.ToString();
             } 
         }
         finally
@@ -46,9 +44,7 @@ public class AppHelper : IAppHelper, ISingletonDependency
             }
         }
         // Random.Next(1000, 9999) gives 1000 to 9998, so the suffix is always four digits.
-        var timeStamp = $"{DateTime.UtcNow.Year}{DateTime.UtcNow.AddYears(-20).Ticks}{new Random().Next(1000, 9999)}";
-        
-        return timeStamp;
+        return $"{DateTime.UtcNow.Year}{DateTime.UtcNow.AddYears(-20).Ticks}{new Random().Next(1000, 9999)}";
     }
 
     /// <summary>

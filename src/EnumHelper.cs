@@ -43,14 +43,12 @@ public static class EnumHelper
     /// </summary>
     public static string GetDescription(Type enumType, string value)
     {
-        var enumValue=GetEnum(enumType, value);
-        return GetDescription((Enum)enumValue);
+        return GetDescription(GetEnum(enumType, value));
     }
 
     public static Enum GetEnum(Type enumType, string value)
     {
-        var enumValue = Enum.Parse(enumType, value);
-        return (Enum)enumValue;
+        return (Enum)Enum.Parse(enumType, value);
     }
 
     /// <summary>

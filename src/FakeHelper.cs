@@ -117,7 +117,6 @@ public class FakeHelper : IFakeHelper, ISingletonDependency
             return null;
         }
         // Bogus includes max in the range, so the default output is 101 to 8001.
-        var number = _enFaker.Random.Number(min, max);
-        return number;
+        return _enFaker.Random.Number(min, max);
     }
 }

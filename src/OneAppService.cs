@@ -196,7 +196,7 @@ public abstract class OneAppService<TEntity, TGetOutputDto, TGetListOutputDto,
         try
         {
             var query = await Repository.GetQueryableAsync();
-            await Repository.HardDeleteAsync(query.Where(x => x.Id.Equals((TKey)id)));
+            await Repository.HardDeleteAsync(query.Where(x => x.Id.Equals(id)));
             return true;
         }
         catch (Exception e)
@@ -234,7 +234,7 @@ public abstract class OneAppService<TEntity, TGetOutputDto, TGetListOutputDto,
             var query = await Repository.GetQueryableAsync();
             foreach (var id in dataList)
             {
-                var query1 = query.Where(x => x.Id.Equals((TKey)id));
+                var query1 = query.Where(x => x.Id.Equals(id));
                 var num = await AsyncExecuter.CountAsync(query1);
                 if (num > 0)
                 {

@@ -74,11 +74,10 @@ namespace Oblalix.Web.Common
                 int batchSize = 100;
 
                 int inserted = 0;
-                var all = entities.ToList();
 
-                for (int offset = 0; offset < all.Count; offset += batchSize)
+                for (int offset = 0; offset < entities.Count; offset += batchSize)
                 {
-                    var chunk = all.Skip(offset).Take(batchSize).ToList();
+                    var chunk = entities.Skip(offset).Take(batchSize).ToList();
 
                     // autoSave commits each chunk on its own, so a failure midway leaves earlier
                     // chunks stored.

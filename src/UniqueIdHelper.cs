@@ -52,12 +52,11 @@ public class UniqueIdHelper : IUniqueIdHelper, ISingletonDependency
     public async Task<string> CreateUniqueIdAsync()
     {
         // 强一致分布式锁
-        var handle = await _distributedLock.TryAcquireAsync($"UniqueIdHelper:Snowflake", TimeSpan.Zero);
+        var handle = await _distributedLock.TryAcquireAsync("UniqueIdHelper:Snowflake", TimeSpan.Zero);
         
         try
         {
-            long id = NextId();
-            return id.ToString();
+            return NextId().ToString();
         }
         finally
         {
