@@ -12,11 +12,10 @@ public static class AutoMapperExtensions
     /// </summary>
     public static IMappingExpression<TSource, TDestination> IgnoreAllPropertiesDestinationWithout<TSource, TDestination>(this IMappingExpression<TSource, TDestination> expression)
     {
-        // The variable holds source names; destination members with no same-named source member
-        // are the ones ignored.
-        var destinationProperties = typeof(TSource).GetProperties().Select(p => p.Name);
+        // Destination members with no same-named source member are the ones ignored.
+        var sourceProperties = typeof(TSource).GetProperties().Select(p => p.Name);
         // Name comparison is exact, including case.
-        foreach (var property in typeof(TDestination).GetProperties().Select(p => p.Name).Except(destinationProperties))
+        foreach (var property in typeof(TDestination).GetProperties().Select(p => p.Name).Except(sourceProperties))
         {
             expression.ForMember(property, opt => opt.Ignore());
         }

@@ -105,9 +105,9 @@ public class FakeHelper : IFakeHelper, ISingletonDependency
             return string.Empty;
         }
 
-        var firstNmae = _cnFaker.Name.FirstName();
+        var firstName = _cnFaker.Name.FirstName();
         var lastName = _cnFaker.Name.LastName();
-        return $"{firstNmae}{lastName}";
+        return $"{firstName}{lastName}";
     }
     
     public int?Number(int min=101, int max=8001)

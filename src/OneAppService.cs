@@ -234,12 +234,12 @@ public abstract class OneAppService<TEntity, TGetOutputDto, TGetListOutputDto,
             var query = await Repository.GetQueryableAsync();
             foreach (var id in dataList)
             {
-                var query1 = query.Where(x => x.Id.Equals(id));
-                var num = await AsyncExecuter.CountAsync(query1);
+                var idQuery = query.Where(x => x.Id.Equals(id));
+                var num = await AsyncExecuter.CountAsync(idQuery);
                 if (num > 0)
                 {
                     //使用物理删除,注意数据权限验证
-                    await Repository.HardDeleteAsync(query1);
+                    await Repository.HardDeleteAsync(idQuery);
                     count += num;
                 }
             }
@@ -296,9 +296,9 @@ public abstract class OneAppService<TEntity, TGetOutputDto, TGetListOutputDto,
         IEnumerable<TEntity> list = ObjectMapper.Map<IEnumerable<TGetListOutputDto>, IEnumerable<TEntity>>(listOutputs);
         if (CurrentTenant?.Id != null)
         {
-            foreach (TEntity eneity in list)
+            foreach (TEntity entity in list)
             {
-                TryToSetTenantId(eneity);
+                TryToSetTenantId(entity);
             }
         }
 

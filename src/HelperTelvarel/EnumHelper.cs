@@ -77,11 +77,11 @@ namespace Oblalix.Web.Common.HelperTelvarel
                   var fieldInfos = type.GetFields().Where(x => x.FieldType.IsEnum).ToArray();
                   foreach (var field in fieldInfos)
                   {
-                      var filedDescription = field.GetCustomAttribute<System.ComponentModel.DescriptionAttribute>(false);
+                      var fieldDescription = field.GetCustomAttribute<System.ComponentModel.DescriptionAttribute>(false);
                       string desc;
-                      if (!string.IsNullOrWhiteSpace(filedDescription?.Description))
+                      if (!string.IsNullOrWhiteSpace(fieldDescription?.Description))
                       {
-                          desc = filedDescription.Description;
+                          desc = fieldDescription.Description;
                       }
                       else
                       {
